@@ -112,8 +112,9 @@ namespace UnityEngine
                 Vector3 forward = this * new Vector3(0, 0, 1);
                 Vector3 right = this * new Vector3(1, 0, 0);
                 Vector3 up = this * new Vector3(0, 1, 0);
-                float x = (float)Math.Asin(Math.Clamp(-forward.y, -1f, 1f));
-                bool level = Math.Abs(forward.y) < 0.9999f;
+                float flat = (float)Math.Sqrt(forward.x * forward.x + forward.z * forward.z);
+                float x = (float)Math.Atan2(-forward.y, flat);
+                bool level = flat > 1e-4f;
                 float y = level ? (float)Math.Atan2(forward.x, forward.z) : (float)Math.Atan2(-right.z, right.x);
                 float z = level ? (float)Math.Atan2(right.y, up.y) : 0;
                 return new Vector3(Degrees(x), Degrees(y), Degrees(z));
