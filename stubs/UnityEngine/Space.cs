@@ -74,8 +74,6 @@ namespace UnityEngine
         public override bool Equals(object other) => other is Vector3 v && v == this;
 
         public override int GetHashCode() => (x, y, z).GetHashCode();
-
-        public override string ToString() => $"({x:0.0}, {y:0.0}, {z:0.0})";
     }
 
     public struct Quaternion
