@@ -119,7 +119,7 @@ namespace UnityEngine
             }
         }
 
-        static float Degrees(float radians) => ((radians / Radians) % 360 + 360) % 360;
+        internal static float Degrees(float radians) => ((radians / Radians) % 360 + 360) % 360;
     }
 
     public class Transform : Component
@@ -166,8 +166,7 @@ namespace UnityEngine
         public void LookAt(Vector3 target)
         {
             Vector3 direction = target - position;
-            double degrees = 180 / Math.PI;
-            eulerAngles = new Vector3((float)(Math.Asin(-direction.y / direction.magnitude) * degrees), (float)(Math.Atan2(direction.x, direction.z) * degrees), 0);
+            eulerAngles = new Vector3(Quaternion.Degrees((float)Math.Asin(-direction.y / direction.magnitude)), Quaternion.Degrees((float)Math.Atan2(direction.x, direction.z)), 0);
         }
 
         /// <summary>Turns about the object's own axes.</summary>
