@@ -28,7 +28,6 @@ public static class Scenes
         camera.transform.position = new Vector3(0, 1, -10);
 
         GameController controller = Make("Game Controller", null, typeof(AudioSource)).AddComponent<GameController>();
-        controller.startWave = 0;
         controller.plane = Show(Make("Plane", null));
         controller.plane.transform.position = new Vector3(0, 0.5f, controller.finishZ);
 

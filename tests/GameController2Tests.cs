@@ -20,6 +20,11 @@ public class GameController2Tests
         return All<Baddie2>().Where(b => b.type == type).ToArray();
     }
 
+    static bool CameraOn(GameController2 game)
+    {
+        return Assert.IsType<WebCamTexture>(game.camPicture.GetComponent<UnityEngine.UI.Image>().material.mainTexture).isPlaying;
+    }
+
     [Fact]
     public void Start_ShowsTheMainPanelAtTheFirstLocationOfGroup4_InSurroundMode()
     {
@@ -31,7 +36,7 @@ public class GameController2Tests
         Assert.Equal(sign.position + sign.rotation * new Vector3(0.14f, 0f, -1.36f), game.menus.transform.position);
         Assert.False(game.player.GetComponentInChildren<CardboardHead>().trackRotation);
         Assert.False(game.player.GetComponent<Cardboard>().VRModeEnabled);
-        Assert.IsType<WebCamTexture>(game.camPicture.GetComponent<UnityEngine.UI.Image>().material.mainTexture);
+        Assert.False(CameraOn(game));
     }
 
     [Fact]
@@ -174,6 +179,8 @@ public class GameController2Tests
         Assert.Equal("dead", Screen("playing"));
         Assert.Equal("a snapshot of 640 x 480", Screen("Picture"));
         Assert.Empty(All<Baddie2>());
+        Wait(1);
+        Assert.False(CameraOn(game));
     }
 
     [Fact]
@@ -199,6 +206,9 @@ public class GameController2Tests
         Line("press RestartLevel");
         Assert.Equal("LEVEL 2", game.levelText.text);
         Assert.Equal(5, All<Baddie2>().Length);
+        Line("press StartLevel 16");
+        Line("press NextLevel");
+        Assert.Equal("LEVEL 16", game.levelText.text);
     }
 
     [Fact]
@@ -221,8 +231,24 @@ public class GameController2Tests
         Assert.True(head.trackRotation);
         Assert.NotEqual(before, baddie.transform.position);
 
+        foreach (Baddie2 minion in All<Baddie2>())
+        {
+            Tap(minion);
+        }
+        Line("press PauseGame");
+        Wait(4);
+        Assert.Empty(All<Baddie2>());
+        Line("press PauseGame");
         Assert.Equal(0, Quits(() => Line("key Escape")));
         Assert.Equal("Main Panel", Screen("shown"));
+        Wait(4);
+        Assert.Equal("count", Screen("playing"));
+        Line("press StartLevel 1");
+        Wait(4);
+        Assert.Equal(5, All<Baddie2>().Length);
+        game.Damage(15, Vector3.zero);
+        Line("key Escape");
+        Assert.False(CameraOn(game));
         Assert.Equal(1, Quits(() => Line("key Escape")));
     }
 

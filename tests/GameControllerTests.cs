@@ -26,7 +26,7 @@ public class GameControllerTests
         Assert.False(game.countDownText.enabled);
         Assert.False(game.debugText.enabled);
         Assert.Equal(new string('+', 20), game.healthText.text);
-        Assert.Equal("WAVE: 0", game.waveText.text);
+        Assert.Equal("WAVE: 1", game.waveText.text);
     }
 
     [Fact]
@@ -77,6 +77,10 @@ public class GameControllerTests
 
         Assert.Equal("WAVE: 2", game.waveText.text);
         Assert.Equal("3", game.countDownText.text);
+        Line("press PauseGame");
+        Wait(4);
+        Assert.Empty(All<Baddie>());
+        Line("press PauseGame");
         Wait(3.1);
         Assert.Equal(10, All<Baddie>().Length);
     }
@@ -105,7 +109,9 @@ public class GameControllerTests
         Assert.Equal("++", game.healthText.text);
         Assert.Equal("WAVE: 1", game.waveText.text);
         Line("press BackToSplashScreen");
+        Wait(5);
         Assert.Equal("Pause Button, Splash Panel", Screen("shown"));
+        Assert.Empty(All<Baddie>());
         Assert.Equal(1, Quits(() => Line("press LeaveGame")));
     }
 
@@ -122,7 +128,7 @@ public class GameControllerTests
         for (int wave = 2; wave <= 5; wave++)
         {
             GameController game = Load<GameController>();
-            game.startWave = wave - 1;
+            game.startWave = wave;
             Line("press StartGame");
             Wait(13);
 
@@ -179,6 +185,8 @@ public class GameControllerTests
         Assert.Equal("Pause", game.pauseButton.GetComponentInChildren<UnityEngine.UI.Text>().text);
         Assert.Equal("Plane, Pause Button", Screen("shown"));
         Assert.NotEqual(before, baddie.transform.position);
+        Line("press BackToSplashScreen");
+        Assert.Empty(All<Baddie>());
     }
 
     [Fact]

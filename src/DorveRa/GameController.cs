@@ -158,6 +158,7 @@ public class GameController : MonoBehaviour
 
 	public void BackToSplashScreen() //a.k.a. "Abort Mission" if buddies are still living
 	{
+		StopAllCoroutines (); //no countdown or specials carry on behind the splash
 		StartCoroutine (GoToSplashScreen ());
 	}
 
@@ -204,8 +205,8 @@ public class GameController : MonoBehaviour
     {
 		//user interaction
 		Vector2 hitPoint = Vector2.zero;
-		// Pausing only blocks input and the wave and death checks here. Coroutines that are
-		// already running, such as the countdown, keep going.
+		// Pausing blocks input and the wave and death checks here. The countdown in NextWave
+		// holds until the game resumes.
 		if (!isPaused) {
 			// A touch takes precedence over the mouse. Only the first finger, and only on the
 			// frame it lands, counts as a hit.
@@ -274,6 +275,9 @@ public class GameController : MonoBehaviour
 				sounds.Play ();
 			}
 			yield return new WaitForSeconds (1.0f);
+			while (isPaused) { //hold the count until the game resumes
+				yield return null;
+			}
 			countDown--;
 		}
 		if (!isMuted && goSound != null) {////play only when ready to celebrate a new wave
@@ -287,6 +291,7 @@ public class GameController : MonoBehaviour
 
 	IEnumerator GoToSplashScreen() //hide the game, send splash panel to origin and show it
 	{
+		isBetweenWaves = true; //baddies go away, and no wave or death check runs
 		plane.gameObject.SetActive (false);
 		deadPanel.gameObject.SetActive (false);
 		splashScreenPanel.localPosition = new Vector3 (0f, 0f, 0f);
@@ -322,7 +327,7 @@ public class GameController : MonoBehaviour
 
 	void ResetGame()
 	{
-		wave = startWave; //reset for after game over
+		wave = startWave - 1; //reset for after game over, NextWave steps up to startWave
 		numBaddies = 0;
 		baddiesActive [baddieTypes.downerFish] = false; //reset special baddie availability
 		baddiesActive [baddieTypes.newIdeaFairy] = false;

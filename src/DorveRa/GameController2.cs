@@ -488,13 +488,15 @@ namespace DorveRa
 
         public void BackToMainScreen()
         {
+            // No countdown or spawner of the level carries on behind the menu.
+            StopAllCoroutines();
             StartCoroutine(GoToMainScreen());
         }
 
         public void NextLevel()
         {
-            // This also advances the level field itself, not just the local copy.
-            int levelP = level += 1;
+            // This also advances the level field itself, not just the local copy, up to maxLevels.
+            int levelP = level = System.Math.Min(level + 1, maxLevels);
             StartLevel(levelP);
         }
 
@@ -642,9 +644,9 @@ namespace DorveRa
                     }
                 }
 
-                // The camera starts early at 5 health so frames are ready when the snapshot is
-                // taken on defeat.
-                if (health <= 5 && isWebcamAvailable)
+                // The camera starts early at 5 health in play so frames are ready when the
+                // snapshot is taken on defeat.
+                if (health <= 5 && !isBetweenWaves && isWebcamAvailable)
                 {
                     camTexture.Play();
                 }
@@ -756,6 +758,11 @@ namespace DorveRa
                     }
 
                     yield return new WaitForSeconds(1f);
+                    // The count holds while the game is paused.
+                    while (isPaused)
+                    {
+                        yield return null;
+                    }
                     countdown--;
                 }
             }
@@ -789,6 +796,11 @@ namespace DorveRa
             // Resets the view to a 15-degree upward pitch (Unity's negative x) toward the
             // location's facing so the menu is visible.
             head.transform.eulerAngles = new Vector3(-15f, playerLocation.transform.eulerAngles.y, playerLocation.transform.eulerAngles.z);
+
+            if (isWebcamAvailable)
+            {
+                camTexture.Stop();
+            }
 
             yield return new WaitForSeconds(1f);
         }
@@ -840,6 +852,12 @@ namespace DorveRa
             }
 
             yield return new WaitForSeconds(1f);
+
+            // By now the defeat snapshot is taken.
+            if (isWebcamAvailable)
+            {
+                camTexture.Stop();
+            }
         }
 
         void MovePlayer(SwarmLocation location)
@@ -1020,6 +1038,12 @@ namespace DorveRa
             Sprite picSprite = Sprite.Create(pic, new Rect(0f, 0f, pic.width, pic.height), new Vector2(0.5f, 0.5f));
 
             Image pictureImage = picture.GetComponent<Image>();
+            if (pictureImage.sprite != null)
+            {
+                // The last snapshot is not freed on its own.
+                Destroy(pictureImage.sprite.texture);
+                Destroy(pictureImage.sprite);
+            }
             pictureImage.sprite = picSprite;
         }
     }

@@ -104,6 +104,11 @@ namespace UnityEngine
             isPlaying = true;
         }
 
+        public void Stop()
+        {
+            isPlaying = false;
+        }
+
         public Color[] GetPixels() => new Color[width * height];
     }
 

@@ -39,7 +39,10 @@ namespace UnityEngine
         /// <summary>Takes a GameObject out of play at the end of the frame.</summary>
         public static void Destroy(Object obj)
         {
-            PlayerLoop.doomed.Add((GameObject)obj);
+            if (obj is GameObject gameObject)
+            {
+                PlayerLoop.doomed.Add(gameObject);
+            }
         }
 
         public static T FindObjectOfType<T>() where T : Component
@@ -159,6 +162,11 @@ namespace UnityEngine
             PlayerLoop.Step(this, routine);
         }
 
+        public void StopAllCoroutines()
+        {
+            PlayerLoop.Stop(this);
+        }
+
         internal void Call(string message)
         {
             GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes)?.Invoke(this, null);
@@ -267,12 +275,19 @@ namespace UnityEngine
             }
         }
 
+        internal static void Stop(MonoBehaviour owner)
+        {
+            routines.RemoveAll(r => r.owner == owner);
+        }
+
         static void Resume(Func<Routine, bool> due)
         {
             foreach (Routine routine in routines.Where(due).ToList())
             {
-                routines.Remove(routine);
-                Step(routine.owner, routine.body);
+                if (routines.Remove(routine))
+                {
+                    Step(routine.owner, routine.body);
+                }
             }
         }
     }
