@@ -114,7 +114,7 @@ namespace DorveRa
         private int numBaddies;
         private int maxLevels;
 
-        private baddieTypes[] bts;
+        private baddieTypes[] allBaddieTypes;
 
         private bool mainAnimatingUp;
 
@@ -262,11 +262,11 @@ namespace DorveRa
             mainPanel.gameObject.SetActive(true);
             healthText.gameObject.SetActive(true);
 
-            bts = System.Enum.GetValues(typeof(baddieTypes)) as baddieTypes[];
+            allBaddieTypes = System.Enum.GetValues(typeof(baddieTypes)) as baddieTypes[];
 
-            for (int i = 0; i < bts.Length; i++)
+            for (int i = 0; i < allBaddieTypes.Length; i++)
             {
-                baddiesActive[bts[i]] = 0;
+                baddiesActive[allBaddieTypes[i]] = 0;
             }
 
             numBaddies = 0;
@@ -334,13 +334,13 @@ namespace DorveRa
 
             // Levels cycle through the four location groups. Level 4 maps to group 4, level 5 back
             // to group 1. The group number also becomes that location's access-point count.
-            int locationIter = level % 4;
-            if (locationIter == 0)
+            int locationGroup = level % 4;
+            if (locationGroup == 0)
             {
-                locationIter = 4;
+                locationGroup = 4;
             }
 
-            switch (locationIter)
+            switch (locationGroup)
             {
 
                 case 1:
@@ -370,7 +370,7 @@ namespace DorveRa
             // indexes baddiePrefabs up to the stage, so the stage must stay below
             // baddiePrefabs.Length.
             stage = level/6;
-            location.numAccessPoints = locationIter;
+            location.numAccessPoints = locationGroup;
 
             MovePlayer(location);
 
@@ -378,9 +378,9 @@ namespace DorveRa
             // the countdown.
             wave = startWave;
 
-            for (int i = 0; i < bts.Length; i++)
+            for (int i = 0; i < allBaddieTypes.Length; i++)
             {
-                baddiesActive[bts[i]] = 0;
+                baddiesActive[allBaddieTypes[i]] = 0;
             }
 
             HideMenus();
@@ -805,14 +805,14 @@ namespace DorveRa
             yield return new WaitForSeconds(1f);
         }
 
-        IEnumerator GoToEndScreen(bool survivied)
+        IEnumerator GoToEndScreen(bool survived)
         {
             isBetweenWaves = true;
 
             // When muted, music and ambiance are also left running rather than stopped.
             if (!isMuted)
             {
-                if (survivied && survivedSound != null)
+                if (survived && survivedSound != null)
                 {
                     sounds.clip = survivedSound;
                     sounds.Play();
@@ -835,7 +835,7 @@ namespace DorveRa
             }
 
             HideMenus();
-            if (survivied)
+            if (survived)
             {
                 successPanel.gameObject.SetActive(true);
             }
@@ -1021,7 +1021,7 @@ namespace DorveRa
             healthText.text = lifeString;
         }
 
-        void flashDamage(Vector3 damgePosition)
+        void flashDamage(Vector3 damagePosition)
         {
         }
 
