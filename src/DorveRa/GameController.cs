@@ -384,7 +384,7 @@ public class GameController : MonoBehaviour
 					}
 				}
 			}
-			yield return new WaitForSeconds ((float)timeBetweenSpecials);
+			yield return new WaitForSeconds (timeBetweenSpecials);
 			StartCoroutine (SpawnSpecials ());
 		} 
 	}
@@ -438,7 +438,7 @@ public class GameController : MonoBehaviour
 			baddieStartX = (changeDirection < 0) ? startXLeft : startXRight;
 			// With the defaults the depth is random between 4/2 = 2 and -6/2 = -3, so the glitch
 			// appears partway along the approach.
-			baddieStartZ = Random.Range (baddieStartZ / (float)2, finishZ / (float)2);
+			baddieStartZ = Random.Range (baddieStartZ / 2, finishZ / 2);
 			baddieToSpawn = elGlitchPrefab;
 			needLookAt = false;
 			baddiesActive [baddieTypes.elGlitch] = true;
@@ -449,7 +449,7 @@ public class GameController : MonoBehaviour
 			baddieStartX = (changeDirection < 0) ? startXLeft : startXRight;
 			// With startYTop = 6 the burger starts between 1 and 3 high.
 			baddieStartY = Random.Range (1.0f, startYTop/2);
-			baddieStartZ = Random.Range (baddieStartZ / (float)2, finishZ / (float)2);
+			baddieStartZ = Random.Range (baddieStartZ / 2, finishZ / 2);
 			baddieToSpawn = flyingBurgerPrefab;
 			needLookAt = false;
 			baddiesActive [baddieTypes.flyingBurger] = true;
@@ -465,8 +465,7 @@ public class GameController : MonoBehaviour
 			} else {
 				baddieStartPosition = spawnPosition;
 			}
-			GameObject newBaddie = null;
-			newBaddie = Instantiate (baddieToSpawn, baddieStartPosition, Quaternion.identity) as GameObject; 
+			GameObject newBaddie = Instantiate (baddieToSpawn, baddieStartPosition, Quaternion.identity);
 
 			if (newBaddie != null) {
 				if (needLookAt) {

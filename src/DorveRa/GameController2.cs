@@ -280,7 +280,7 @@ namespace DorveRa
             {
                 if (device.isFrontFacing)
                 {
-                    UnityEngine.Debug.Log(device.name);
+                    Debug.Log(device.name);
                     webcam = device;
                     isWebcamAvailable = true;
 
@@ -495,9 +495,7 @@ namespace DorveRa
 
         public void NextLevel()
         {
-            // This also advances the level field itself, not just the local copy, up to maxLevels.
-            int levelP = level = System.Math.Min(level + 1, maxLevels);
-            StartLevel(levelP);
+            StartLevel(System.Math.Min(level + 1, maxLevels));
         }
 
         public void RestartLevel()
@@ -957,8 +955,8 @@ namespace DorveRa
         void SpawnBaddie(Baddie2 baddie, Vector3 spawnPosition = new Vector3())
         {
 
-            float randomX = Random.Range(spawnRandDist * -1, spawnRandDist);
-            float randomZ = Random.Range(spawnRandDist * -1, spawnRandDist);
+            float randomX = Random.Range(-spawnRandDist, spawnRandDist);
+            float randomZ = Random.Range(-spawnRandDist, spawnRandDist);
 
             float spawnX = spawnPosition.x + randomX;
             float spawnZ = spawnPosition.z + randomZ;
@@ -991,9 +989,7 @@ namespace DorveRa
             if (baddie != null)
             {
                 Vector3 position = new Vector3(spawnX, spawnY, spawnZ);
-                Baddie2 baddieObject = null;
-
-                baddieObject = Instantiate(baddie, position, Quaternion.identity) as Baddie2;
+                Baddie2 baddieObject = Instantiate(baddie, position, Quaternion.identity);
 
                 if (baddieObject != null)
                 {
