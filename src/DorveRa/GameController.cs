@@ -294,7 +294,7 @@ public class GameController : MonoBehaviour
 		isBetweenWaves = true; //baddies go away, and no wave or death check runs
 		plane.gameObject.SetActive (false);
 		deadPanel.gameObject.SetActive (false);
-		splashScreenPanel.localPosition = new Vector3 (0f, 0f, 0f);
+		splashScreenPanel.localPosition = Vector3.zero;
 		splashScreenPanel.localRotation = Quaternion.identity;
 		splashScreenPanel.gameObject.SetActive (true);
 		yield return new WaitForSeconds (1.0f);

@@ -785,11 +785,11 @@ namespace DorveRa
             // isBetweenWaves guard keeps this from triggering defeat.
             health = 0;
 
-            mainPanel.localPosition = new Vector3(0f, 0f, 0f);
+            mainPanel.localPosition = Vector3.zero;
             mainPanel.localRotation = Quaternion.identity;
 
             mainPanel.gameObject.SetActive(true);
-            introPanel.localPosition = new Vector3(0f, 0f, 0f);
+            introPanel.localPosition = Vector3.zero;
 
             // Resets the view to a 15-degree upward pitch (Unity's negative x) toward the
             // location's facing so the menu is visible.
