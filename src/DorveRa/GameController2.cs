@@ -887,10 +887,7 @@ namespace DorveRa
             // minions per minion prefab.
             int thisNumBaddies = wave * baddieFactor;
 
-            if (location.numAccessPoints == 1 && wave == 0 && stage != 0)
-            {
-            }
-            else
+            if (!(location.numAccessPoints == 1 && wave == 0 && stage != 0))
             {
                 // Stage n enables prefabs 0 through n, so each stage adds one more baddie kind.
                 for (int iPrefab = 0; iPrefab <= stage; iPrefab++)
